@@ -1,0 +1,12 @@
+namespace BackupAgent.Utils.Common
+{
+    /// <summary>
+    /// Where trace output goes: nowhere, one shared file, or a file per object.
+    /// </summary>
+    public enum TraceModes
+    {
+        None,
+        OneFile,
+        FilePerObject
+    }
+}

@@ -1,0 +1,38 @@
+using BackupAgent.Utils.System;
+using System.IO;
+
+namespace BackupAgent.Utils.IO
+{
+    /// <summary>
+    /// Holds the settings file paths; they all stay null until Init runs.
+    /// </summary>
+    public static class FilePathProvider
+    {
+        public static string SettingsFolder { get; set; }
+        public static string LogsFilePath { get; set; }
+        public static string RestoreScriptsFilePath { get; set; }
+        public static string BackupProfilesFilePath { get; set; }
+        public static string ReporterFilePath { get; set; }
+        public static string ShedulerFilePath { get; set; }
+        public static string ServiceSettingsFilePath { get; set; }
+        public static string ClientSettingsFilePath { get; set; }
+        public static string DefaultFiltersFilePath { get; set; }
+
+        /// <summary>
+        /// All paths are built from one folder, so calling Init again moves every settings file at
+        /// once.
+        /// </summary>
+        public static void Init(string settingsFolder)
+        {
+            SettingsFolder = @settingsFolder;
+            ServiceSettingsFilePath = Path.Combine(settingsFolder, @"ServiceSettings.xml");
+            ClientSettingsFilePath = Path.Combine(settingsFolder, @"ClientSettings.xml");
+            LogsFilePath = Path.Combine(settingsFolder, @"Logs.xml");
+            ShedulerFilePath = Path.Combine(settingsFolder,@"Schedule.xml");
+            RestoreScriptsFilePath = Path.Combine(settingsFolder,@"PrePostScript.xml");
+            ReporterFilePath = Path.Combine(settingsFolder,@"Reports.xml");
+            BackupProfilesFilePath = Path.Combine(settingsFolder,@"Profiles.xml");
+            DefaultFiltersFilePath = Path.Combine(settingsFolder, @"DefaultFilters.xml");
+        }
+    }
+}
