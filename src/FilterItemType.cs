@@ -8,7 +8,7 @@ namespace BackupAgent.Utils
 		/// <summary>
 		/// Kinds of entries a filter item can describe.
 		/// </summary>
-		AnyType,
+		FilenamePattern,
 		Folder,
 		PathPattern,
 	}

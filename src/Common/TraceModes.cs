@@ -5,7 +5,7 @@ namespace BackupAgent.Utils.Common
     /// </summary>
     public enum TraceModes
     {
-        None,
+        Disabled,
         OneFile,
         FilePerObject
     }

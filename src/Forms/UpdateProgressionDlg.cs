@@ -37,14 +37,14 @@ namespace BackupAgent.Utils.Forms
 		{
 			this.Owner = owner;
 			// Closing the owner also closes this dialog, so it cannot outlive its owner.
-			this.Owner.Closing += new System.ComponentModel.CancelEventHandler(OwnerClosing);
+			this.Owner.Closing += new global::System.ComponentModel.CancelEventHandler(OwnerClosing);
 			InitializeComponent();
 			// Must follow InitializeComponent, because it sets text on lblMessage, which is
 			// created there.
 			Localize();
 		}
 
-		private void OwnerClosing(object sender, System.ComponentModel.CancelEventArgs e)
+		private void OwnerClosing(object sender, global::System.ComponentModel.CancelEventArgs e)
 		{
 			this.Close();
 		}

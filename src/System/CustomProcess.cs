@@ -4,8 +4,6 @@ using System.IO;
 
 namespace BackupAgent.Utils.System
 {
-	public enum ResultCode { Failed = -1, Success = 0, Exception=1, Initializing = 100, CancelClicked };
-    
 	public class CustomProcess
 	{
 		public string Output;

@@ -113,6 +113,9 @@ namespace BackupAgent.Utils.Text
 						break;
 					}
 				}
+				// The last length tried may have been too wide; minLength is the longest that fit.
+				if (textWidth > maxWidth)
+					textTmp = text.Substring(0, minLength) + CutTextEnding;
 			}
 			return textTmp;
 		}

@@ -109,13 +109,16 @@ namespace BackupAgent.Utils.XML
                     XmlElement realroot = CreateElement( document, path, parent, useExisting, false, ref root );
                     if (realroot != null)
                     {
-                        // root moves up to the topmost newly created element.
-                        root = realroot;
+                        // root moves up to the topmost newly created element; an existing one
+                        // already has a parent.
+                        if (realroot.ParentNode == null)
+                            root = realroot;
                         realroot.AppendChild(elem);
                     }
 
-                    // add root to parent node, we should do it only once
-                    if (addRoot && root != null && parent != null)
+                    // add root to parent node, we should do it only once, and only when the chain
+                    // does not already hang under an existing element
+                    if (addRoot && root != null && parent != null && root.ParentNode == null)
                     {
                         // A document may hold only one root element, so its content is cleared
                         // before the new root is appended.
