@@ -35,7 +35,7 @@ namespace BackupAgent.Utils.Forms
 		/// </summary>
 		public UpdateProgressionDlg(Form owner)
 		{
-			this.Owner = owner;
+			this.ownerForm = this.Owner = owner;
 			// Closing the owner also closes this dialog, so it cannot outlive its owner.
 			this.Owner.Closing += new global::System.ComponentModel.CancelEventHandler(OwnerClosing);
 			InitializeComponent();
