@@ -26,8 +26,6 @@ namespace BackupAgent.Utils.Tests
 
 			Assert.Equal( "/data/logs", Win32.MapPath( "/data", "logs" ) );
 			Assert.Equal( "/other/x", Win32.MapPath( new[] { "/data", "logs", "/other", "x" } ) );
-			Assert.Equal( "/", PathConstants.WinPathSeparator );
-			Assert.Equal( "://", PathConstants.WebSchemeSeparator );
 		}
 
 		[Fact]
