@@ -95,6 +95,8 @@ namespace BackupAgent.Utils.Tests
 				dialog.OnUpdateProgress( UpdateStatus.Decompressing, 1, 0 );
 				Assert.Equal( "Unpacking update...", ControlFacade.GetControl( dialog, "lblMessage" ).Text );
 				Assert.False( ControlFacade.GetControl( dialog, "pbSoftwareUpdate" ).Visible );
+				dialog.OnUpdateProgress( UpdateStatus.Downloading, 5000, -1 );
+				Assert.False( ControlFacade.GetControl( dialog, "pbSoftwareUpdate" ).Visible );
 				dialog.OnUpdateProgress( UpdateStatus.Downloading, 4096, 2048 );
 				Assert.Equal( 100, ( (ProgressBar)ControlFacade.GetControl( dialog, "pbSoftwareUpdate" ) ).Value );
 				dialog.OnFinishDownload();

@@ -69,6 +69,7 @@ namespace BackupAgent.Utils.Tests
 			Assert.Equal( new[] { "Name" }, Helper.SplitWords( "Name" ) );
 			Assert.Empty( Helper.SplitWords( "" ) );
 			Assert.Equal( new[] { "my", "Backup" }, Helper.SplitWords( "myBackup" ) );
+			Assert.Equal( "Über|Ärger", ChildProcess.Run( "split-words", locale: "C" )[0] );
 		}
 
 		[Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Text;
 using BackupAgent.Interfaces;
+using BackupAgent.Utils.Common;
 using BackupAgent.Utils.Remoting;
 using BackupAgent.Utils.System;
 
@@ -28,6 +30,10 @@ namespace BackupAgent.Utils.Tests
 				case "shell":
 					Win32.DoBeep( 440, 50 );
 					Win32.DisplayProperties( args[1] );
+					break;
+				case "split-words":
+					Console.OutputEncoding = new UTF8Encoding( false );
+					Console.WriteLine( string.Join( "|", Helper.SplitWords( "ÜberÄrger" ) ) );
 					break;
 				case "remoting-server":
 					RemotingManager.RegisterSingletonClass( "events", typeof( EventServer ), int.Parse( args[1] ) );

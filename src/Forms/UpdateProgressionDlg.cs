@@ -77,9 +77,9 @@ namespace BackupAgent.Utils.Forms
 
 		public void OnUpdateProgress(UpdateStatus status, long downloadBytes, long length)
 		{
-			// A zero length hides the bar and skips the percentage, which would otherwise divide
-			// by zero.
-			this.pbSoftwareUpdate.Visible = length != 0;
+			// A length of zero or less (-1 when the server sends none) hides the bar and skips the
+			// percentage, which would otherwise divide by zero or go negative.
+			this.pbSoftwareUpdate.Visible = length > 0;
 			if ( this.pbSoftwareUpdate.Visible )
 			{
 				// For example, 512 of 2048 bytes gives 25. Overshoot is capped at 100.

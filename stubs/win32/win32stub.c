@@ -17,6 +17,7 @@
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
+#include <locale.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -86,9 +87,13 @@ static void to_utf8(const WCHAR *text, char *out, size_t size)
 
 /* user32 */
 
+/* From C.UTF-8's tables, as Windows answers from its own whatever the caller's locale. */
 BOOL IsCharUpperW(WCHAR ch)
 {
-	return iswupper(ch) ? 1 : 0;
+	static locale_t tables;
+	if (!tables)
+		tables = newlocale(LC_CTYPE_MASK, "C.UTF-8", (locale_t)0);
+	return iswupper_l(ch, tables) ? 1 : 0;
 }
 
 /* kernel32: files, through Mono's own file layer so that FileStream accepts the handle. */
