@@ -113,6 +113,10 @@ namespace BackupAgent.Utils.Tests
 				Assert.StartsWith( cut.Substring( 0, cut.Length - 3 ), text );
 				Assert.True( MessageFormat.GetTextSize( cut, label ).Width <= size.Width / 2 );
 				Assert.Equal( "", MessageFormat.CutText( text, label, 0 ) );
+
+				// narrower than the first letter: the ending alone is left
+				int ending = MessageFormat.GetTextSize( MessageFormat.CutTextEnding, label ).Width;
+				Assert.Equal( MessageFormat.CutTextEnding, MessageFormat.CutText( "WWW", label, ending + 1 ) );
 			}
 		}
 	}

@@ -26,6 +26,9 @@ namespace BackupAgent.Utils.Tests
 			Assert.Equal( @"C:\Backup\Logs", Helper.PathReplace( @"C:\Data\Logs", @"\Data", @"\Backup", true ) );
 			Assert.Equal( @"C:\Backup\Logs", Helper.PathReplace( @"C:\Data\Logs", @"\data", @"\Backup" ) );
 			Assert.Equal( @"C:\Logs\Old", Helper.PathReplace( @"C:\DATA\Logs\data\Old", @"\data" ) );
+			Assert.Equal( @"C:\Data\Logs", Helper.PathReplace( @"C:\Data\Logs", @"\Temp", @"\Backup", true ) );
+			Assert.Equal( @"C:\Apps\new", Helper.PathReplace( @"C:\Apps\v1.0 (x86)", "v1.0 (x86)", "new" ) );
+			Assert.Equal( @"C:\Apps\v100", Helper.PathReplace( @"C:\Apps\v100", "v1.0" ) );
 			Assert.Throws<Exception>( () => Helper.PathReplace( " ", "x" ) );
 			Assert.Throws<Exception>( () => Helper.PathReplace( "x", null ) );
 		}
@@ -58,6 +61,7 @@ namespace BackupAgent.Utils.Tests
 			Assert.Equal( "ab", Helper.Truncate( "ab", 3 ) );
 			Assert.Equal( "05-03-2024 14:07:09", Helper.GetFormattedDateTime( new DateTime( 2024, 3, 5, 14, 7, 9, 7 ) ) );
 			Assert.Equal( "05-03-2024 14:07:09.007", Helper.GetFormattedDateTime( new DateTime( 2024, 3, 5, 14, 7, 9, 7 ), false, true ) );
+			Assert.Equal( "03/05/2024 14:07:09.007", Helper.GetFormattedDateTime( new DateTime( 2024, 3, 5, 14, 7, 9, 7 ), true, true ) );
 			Assert.Equal( "02:00:05", Helper.GetTimeInterval( new DateTime( 2024, 1, 1 ), new DateTime( 2024, 1, 2, 2, 0, 5 ) ) );
 			Assert.Throws<Exception>( () => Helper.GetTimeInterval( new DateTime[1] ) );
 			Assert.Equal( 7, Helper.DayOfWeekToInt( DayOfWeek.Sunday ) );

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
-using System.Text.RegularExpressions;
 using System.Threading;
 using BackupAgent.Interfaces;
 using BackupAgent.Utils.Remoting;
@@ -30,9 +29,9 @@ namespace BackupAgent.Utils.Tests
 
 					RemotingManager.RegisterClientClass( "events", typeof( EventServer ), port );
 					// The server calls the observer back at the address that this process's channel
-					// publishes, the host name's; this machine allows loopback only.
-					foreach ( ChannelDataStore data in ChannelServices.RegisteredChannels.OfType<TcpChannel>().Select( c => c.ChannelData ) )
-						data.ChannelUris = data.ChannelUris.Select( uri => Regex.Replace( uri, "^tcp://[^:/]+", "tcp://127.0.0.1" ) ).ToArray();
+					// publishes: the channel takes requests from this machine only.
+					Assert.All( ChannelServices.RegisteredChannels.OfType<TcpChannel>().SelectMany( c => ( (ChannelDataStore)c.ChannelData ).ChannelUris ),
+						uri => Assert.StartsWith( "tcp://127.0.0.1:", uri ) );
 					ISubject subject = RemoteSubjectFactory.Create( RemotingManager.GetServerUri( "events", RemotingManager.LocalTcpHost, port ) );
 					RemoteObserver observer = new RemoteObserver( subject );
 					Recorder recorder = new Recorder();

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using BackupAgent.Utils.Exceptions;
 using BackupAgent.Utils.IO;
@@ -38,6 +39,30 @@ namespace BackupAgent.Utils.Tests
 
 				File.WriteAllText( temp["broken.xml"], "<FilterItems><FilterItem Type=\"Nothing\">" );
 				Assert.Throws<ExchangeVersionException>( () => IOHelper.LoadSerialized<FilterItems>( temp["broken.xml"] ) );
+			}
+		}
+
+		[Fact]
+		public void SaveErrorsArePassedOnAndBareNamesAndFilesInUseWork()
+		{
+			using ( TempFolder temp = new TempFolder() )
+			{
+				FilterItems filters = new FilterItems { new FilterItem { Type = FilterItemType.FilenamePattern, Content = "*.tmp" } };
+				File.WriteAllText( temp["file"], "" );
+				Assert.ThrowsAny<IOException>( () => IOHelper.SaveSerialized( filters, Path.Combine( temp["file"], "filters.xml" ) ) );
+
+				string current = Environment.CurrentDirectory;
+				Environment.CurrentDirectory = temp.Path;
+				try
+				{
+					IOHelper.SaveSerialized( filters, "filters.xml" );
+				}
+				finally
+				{
+					Environment.CurrentDirectory = current;
+				}
+				using ( new FileStream( temp["filters.xml"], FileMode.Open, FileAccess.Read, FileShare.Read ) )
+					Assert.Equal( "*.tmp", IOHelper.LoadSerialized<FilterItems>( temp["filters.xml"] )[0].Content );
 			}
 		}
 	}

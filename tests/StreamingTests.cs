@@ -52,7 +52,7 @@ namespace BackupAgent.Utils.Tests
 		}
 
 		[Fact]
-		public void ReadFailureIsReportedAndEndsTheCopy()
+		public void ReadFailureIsReportedAndPassedOn()
 		{
 			StringWriter log = new StringWriter();
 			TextWriterTraceListener listener = new TextWriterTraceListener( log );
@@ -60,7 +60,7 @@ namespace BackupAgent.Utils.Tests
 			MemoryStream output = new MemoryStream();
 			try
 			{
-				Streaming.CopyStream( new FailingStream( Bytes( 3000 ) ), output, 1000 );
+				Assert.Throws<IOException>( () => Streaming.CopyStream( new FailingStream( Bytes( 3000 ) ), output, 1000 ) );
 			}
 			finally
 			{
@@ -125,6 +125,11 @@ namespace BackupAgent.Utils.Tests
 			Streaming.TrimStreamStart( stream );
 			Assert.Equal( "payload", Encoding.ASCII.GetString( stream.ToArray() ) );
 			Assert.Equal( 0, stream.Position );
+
+			// at its end nothing is left
+			stream.Position = stream.Length;
+			Streaming.TrimStreamStart( stream );
+			Assert.Equal( 0, stream.Length );
 		}
 	}
 }

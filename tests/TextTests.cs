@@ -55,13 +55,14 @@ namespace BackupAgent.Utils.Tests
 		public void StringUtilsObjectsTimesAndSizes()
 		{
 			Assert.Equal( "a\r\nb", StringUtils.ObjectToString( new[] { "a", "b" } ) );
+			Assert.Equal( "", StringUtils.ObjectToString( new string[0] ) );
 			Assert.Equal( "42", StringUtils.ObjectToString( 42L ) );
 			Assert.Equal( "7", StringUtils.ObjectToString( 7 ) );
 			Assert.Equal( "A", StringUtils.ObjectToString( new byte[] { 0, 0x41 } ) );
 			Assert.Throws<Exception>( () => StringUtils.ObjectToString( 1.5 ) );
 
 			Assert.Equal( "1 day(s), 01:01:01", StringUtils.FormatTime( 90061 ) );
-			Assert.Equal( "24:00:00", StringUtils.FormatTime( 86400 ) );
+			Assert.Equal( "1 day(s), 00:00:00", StringUtils.FormatTime( 86400 ) );
 			Assert.Equal( "00:00:00", StringUtils.FormatTime( -5 ) );
 
 			Assert.Equal( "1024 B", StringUtils.DisplaySizeFromBytes( 1024 ) );

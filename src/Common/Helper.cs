@@ -64,8 +64,8 @@ namespace BackupAgent.Utils.Common
 		}
 
 		/// <summary>
-		/// Replaces every occurrence of what with with (null means remove). Backslashes in what are
-		/// doubled because a delimiter longer than one character goes through Regex.Split.
+		/// Replaces every occurrence of what with with (null means remove). What is matched as plain
+		/// text, and a path without it comes back unchanged.
 		/// Case-insensitive example: (@"C:\Data\Logs", @"\data", @"\Backup") gives
 		/// @"C:\Backup\Logs".
 		/// </summary>
@@ -82,7 +82,7 @@ namespace BackupAgent.Utils.Common
 
 			string inPath = path;
 			string inWhat = what;
-			inWhat = inWhat.Replace( @"\", @"\\" );
+			inWhat = Regex.Escape( inWhat );
 
 			if ( !caseSensitive )
 			{
@@ -90,7 +90,7 @@ namespace BackupAgent.Utils.Common
 				inWhat = inWhat.ToLower();
 			}
 
-			string[] parts = Split( inPath, inWhat );
+			string[] parts = Regex.Split( inPath, inWhat );
 
 			// The split ran on a lowercased copy. Each piece is located again by position and
 			// copied from the original path, so the text keeps its case.
@@ -144,12 +144,13 @@ namespace BackupAgent.Utils.Common
 
 		/// <summary>
 		/// Without regional settings this gives day-month-year and 24-hour time, e.g. 05-03-2024
-		/// 14:07:09. With milliseconds, ".007" is appended.
+		/// 14:07:09. With regional settings it is the current culture's date and time. With
+		/// milliseconds, ".007" is appended.
 		/// </summary>
 		public static string GetFormattedDateTime(DateTime dt, bool useRegionalSettings, bool includeMilliseconds)
 		{
-			string formatString = useRegionalSettings ? string.Empty : DATE_TIME_FORMAT;
-			string value = string.Format( formatString, dt.Day, dt.Month, dt.Year, dt.Hour, dt.Minute, dt.Second );
+			string formatString = useRegionalSettings ? "{6}" : DATE_TIME_FORMAT;
+			string value = string.Format( formatString, dt.Day, dt.Month, dt.Year, dt.Hour, dt.Minute, dt.Second, dt );
 			if ( includeMilliseconds )
 				value = string.Format( @"{0}.{1:000}", value, dt.Millisecond );
 

@@ -126,10 +126,9 @@ namespace BackupAgent.Utils.IO
                 // this call also closes the file handle
                 m_Stream.Close();
                 m_Stream = null;
+                m_fileHandle = IntPtr.Zero;
             }
 
-            // m_fileHandle is still set after the stream is closed, so CloseHandle runs a second
-            // time on the same handle value.
             if (m_fileHandle != IntPtr.Zero)
             {
                 CloseHandle(m_fileHandle);

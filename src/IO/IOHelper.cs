@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -10,6 +11,12 @@ namespace BackupAgent.Utils.IO
     public static class IOHelper
     {
         private static XmlSerializerNamespaces namespaceCleaner;
+
+        /// <summary>
+        /// Serializers with extra types are not cached by XmlSerializer itself, so each is made once
+        /// here, by type and extra types.
+        /// </summary>
+        private static readonly Dictionary<string, XmlSerializer> serializers = new Dictionary<string, XmlSerializer>();
 
         /// <summary>
         /// An empty prefix and namespace stop the xmlns:xsi and xmlns:xsd attributes from being
@@ -36,7 +43,7 @@ namespace BackupAgent.Utils.IO
                 //open file stream
                 if (File.Exists(file))
                 {
-                    _fs = new FileStream(file, FileMode.Open);
+                    _fs = new FileStream(file, FileMode.Open, FileAccess.Read);
                     result = _SerializerObj.Deserialize(_fs) as T;
                     _fs.Close();
                 }
@@ -80,13 +87,22 @@ namespace BackupAgent.Utils.IO
 
         public static void SaveSerialized<T>(T data, Type[] extraTypes, String file) where T : class
         {
-            XmlSerializer _SerializerObj = new XmlSerializer(typeof(T), extraTypes);
+            XmlSerializer _SerializerObj;
+            string key = typeof(T) + ";" + string.Join<Type>(";", extraTypes ?? Type.EmptyTypes);
+            lock (serializers)
+            {
+                if (!serializers.TryGetValue(key, out _SerializerObj))
+                {
+                    _SerializerObj = new XmlSerializer(typeof(T), extraTypes);
+                    serializers[key] = _SerializerObj;
+                }
+            }
             SaveSerialized(_SerializerObj, data, file);
         }
 
         /// <summary>
-        /// All errors are swallowed. Because FileMode.Create truncates first, a failure during
-        /// serialization can leave the file empty or partly written.
+        /// Errors are passed on after the file is closed. Because FileMode.Create truncates first, a
+        /// failure during serialization can leave the file empty or partly written.
         /// </summary>
         private static void SaveSerialized(XmlSerializer serializer, object data, String file)
         {
@@ -94,7 +110,7 @@ namespace BackupAgent.Utils.IO
             try
             {
                 string folderName = Path.GetDirectoryName(file);
-                if (!Directory.Exists(folderName))
+                if (folderName != string.Empty && !Directory.Exists(folderName))
                 {
                     Directory.CreateDirectory(folderName);
                 }
@@ -111,6 +127,7 @@ namespace BackupAgent.Utils.IO
                 {
                     _fs.Close();
                 }
+                throw;
             }
         }
 

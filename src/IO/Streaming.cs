@@ -60,10 +60,9 @@ namespace BackupAgent.Utils.IO
                 }
                 catch (Exception e)
                 {
-                    // A read error is only reported, and the copy then stops without flushing the
-                    // output stream.
+                    // A read error is reported and passed on to the caller, as a write error is.
                     DiagnosticsService.GetDiagnosticsService().ReportDiaganostigInformation(DiagnosticLevel.Error, new Object[] { inputStream, outputStream, bufferSize }, e.Message);
-                    break;
+                    throw;
                 }
 
 				if (count > 0)
@@ -151,21 +150,21 @@ namespace BackupAgent.Utils.IO
 			long sourceEndPosition = sourcePosition + count;
 			long changeInPosition = destinationPosition - sourcePosition;
 			
-			// Caps the buffer at count. A count of 0 gives a zero-length buffer, and the loop then
-			// never reaches an exit condition.
+			// Caps the buffer at count. A count of 0 gives a zero-length buffer, and nothing is
+			// copied.
 			bufferSize = count > bufferSize? bufferSize: (int) count;
 			byte[] buffer = new byte[bufferSize];
 			long currentSourcePosition = moveForward? sourcePosition: sourceEndPosition - bufferSize ;
 			
-			while(true)
+			while(count > 0)
 			{
 				inputStream.Position = currentSourcePosition;
-				// Assumes each Read fills the buffer; a short read still writes the full buffer
-				// length.
-				inputStream.Read(buffer, 0, bufferSize);
+				// Only what a read gives is written; a short read leaves the rest of that chunk
+				// of the destination as it was.
+				int read = inputStream.Read(buffer, 0, bufferSize);
 				
 				outputStream.Position = currentSourcePosition + changeInPosition;
-				outputStream.Write(buffer, 0, bufferSize);
+				outputStream.Write(buffer, 0, read);
 
 				if (moveForward)
 				{

@@ -14,11 +14,14 @@ namespace BackupAgent.Utils.Remoting
 		#region Server remoting configuration
 		private static TcpChannel CreateTcpChannel( int port )
 		{
+			// Full type filtering lets observers be passed by reference for the call-backs, so the
+			// channel accepts requests from this machine only.
 			BinaryServerFormatterSinkProvider serverProv = new BinaryServerFormatterSinkProvider();
 			serverProv.TypeFilterLevel = TypeFilterLevel.Full;
 			
 			IDictionary props = new Hashtable();
 			props[ "port" ] = port;
+			props[ "rejectRemoteRequests" ] = true;
 			
 			return new TcpChannel( props, null, serverProv );
 		}

@@ -104,9 +104,9 @@ namespace BackupAgent.Utils.Text
 					else if (textWidth < maxWidth)
 					{
 						minLength = length;
-						// Grows toward the upper bound but never past the midpoint, so the search
-						// cannot jump beyond a known-too-long length.
-						length = Math.Min(length << 1, (maxLength + length) >> 1);
+						// Grows toward the upper bound, by at least one, but never past the midpoint,
+						// so the search cannot jump beyond a known-too-long length.
+						length = Math.Min(Math.Max(length << 1, 1), (maxLength + length) >> 1);
 					}
 					else
 					{

@@ -217,7 +217,8 @@ namespace BackupAgent.Utils.Text
 					builder.Append(StringConstants.END_LINE);
 				}
 				// Drops the END_LINE added after the last value.
-				builder.Remove(builder.Length - 2, 2);
+				if (values.Length > 0)
+					builder.Remove(builder.Length - 2, 2);
 				value = builder.ToString();
 			}
 			else if (type == typeof(byte[]))
@@ -254,7 +255,7 @@ namespace BackupAgent.Utils.Text
 				return "00:00:00";
 			}
 
-			if(seconds > 24 * 3600)
+			if(seconds >= 24 * 3600)
 			{
 				Day = seconds / (24*3600);
 				seconds -= Day * (24*3600);

@@ -99,9 +99,9 @@ namespace BackupAgent.Utils.XML
                 if (elem == null)
                 {
                     // Path helpers split off the last segment, so "A/B/C" yields name "C" and the
-                    // remaining path "A/B".
+                    // remaining path "A/B" (on Windows "A\B", so the '/' is put back for XPath).
                     string name = global::System.IO.Path.GetFileName(path);
-                    path = global::System.IO.Path.GetDirectoryName(path);
+                    path = global::System.IO.Path.GetDirectoryName(path).Replace('\\', '/');
                     elem = document.CreateElement(name);
                     if (root == null)
                         root = elem;
