@@ -72,15 +72,39 @@ namespace BackupAgent.Utils.Tests
 			using ( Form owner = new Form() )
 			{
 				UpdateProgressionDlg dialog = new UpdateProgressionDlg( owner );
+				// the dialog's thread, and the threads that its label and its closing ran on
+				Thread shownOn = null;
+				ApartmentState apartment = ApartmentState.Unknown;
+				List<Thread> ranOn = new List<Thread>();
+				dialog.Shown += ( sender, e ) =>
+				{
+					shownOn = Thread.CurrentThread;
+					apartment = shownOn.GetApartmentState();
+				};
+				ControlFacade.GetControl( dialog, "lblMessage" ).TextChanged += ( sender, e ) => ranOn.Add( Thread.CurrentThread );
+				dialog.FormClosed += ( sender, e ) => ranOn.Add( Thread.CurrentThread );
 				string prefix;
 				using ( Serve( out prefix, () => dialog.Visible ) )
 					Network.IO.DownloadFile( prefix + "file", temp["update.zip"], null, null, dialog );
 
 				Assert.True( Wait.Until( () => !dialog.Visible ) );
+				Assert.Equal( ApartmentState.STA, apartment );
+				Assert.All( ranOn, thread => Assert.Same( shownOn, thread ) );
+				Assert.Contains( shownOn, ranOn );
 				Assert.Equal( Payload, File.ReadAllBytes( temp["update.zip"] ) );
 				Assert.Equal( "Software update", dialog.Text );
 				Assert.Equal( "Downloading update: 10 KB of 10 KB", ControlFacade.GetControl( dialog, "lblMessage" ).Text );
 				Assert.Equal( 100, ( (ProgressBar)ControlFacade.GetControl( dialog, "pbSoftwareUpdate" ) ).Value );
+			}
+
+			// a download that fails at once finishes right after it starts: the dialog still closes
+			using ( Form owner = new Form() )
+			{
+				UpdateProgressionDlg dialog = new UpdateProgressionDlg( owner );
+				dialog.OnStartDownload();
+				dialog.OnFinishDownload();
+				Thread.Sleep( 500 );
+				Assert.False( dialog.Visible );
 			}
 		}
 
@@ -134,10 +158,17 @@ namespace BackupAgent.Utils.Tests
 				string prefix;
 				using ( Serve( out prefix, () => true ) )
 				{
-					Calls calls = new Calls { Fail = true };
-					Assert.Equal( "disk full", Assert.Throws<IOException>( () => Network.IO.DownloadFile( prefix + "file", temp["c.zip"], null, null, calls ) ).Message );
+					Calls calls = null;
+					// each failed download gives its connection back, so the next ones still get one
+					for ( int i = 0; i < 2; i++ )
+					{
+						calls = new Calls { Fail = true };
+						Assert.Equal( "disk full", Assert.Throws<IOException>( () => Network.IO.DownloadFile( prefix + "file", temp["c.zip"], null, null, calls ) ).Message );
+					}
 					Assert.False( File.Exists( temp["c.zip"] ) );
 					Assert.Equal( "finish", calls.Names[2] );
+					Network.IO.DownloadFile( prefix + "file", temp["d.zip"], null, null, new Calls() );
+					Assert.Equal( Payload, File.ReadAllBytes( temp["d.zip"] ) );
 				}
 			}
 		}

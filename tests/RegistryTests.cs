@@ -24,9 +24,10 @@ namespace BackupAgent.Utils.Tests
 			Registry.ClassesRoot.DeleteSubKeyTree( "mailto", false );
 		}
 
+		/// <summary>The value that Windows starts: a command line under Run or RunOnce.</summary>
 		private static object StartUpValue( RegistryKey root, bool runOnce )
 		{
-			using ( RegistryKey key = root.OpenSubKey( runOnce ? Win32.RegistryConstants.runOncePath : Win32.RegistryConstants.runPath ) )
+			using ( RegistryKey key = root.OpenSubKey( @"Software\Microsoft\Windows\CurrentVersion\" + ( runOnce ? "RunOnce" : "Run" ) ) )
 				return key == null ? null : key.GetValue( "BackupAgentTest" );
 		}
 

@@ -64,19 +64,34 @@ namespace BackupAgent.Utils.Forms
 		{
 			if ( !this.Visible )
 			{
-				// Shows the dialog modally on a new thread so the caller's download keeps running.
-				// Nothing happens while the dialog is already visible.
-				new Thread(new ThreadStart(this.ShowDialogInThread) ).Start();
+				// Shows the dialog modally on a new thread so the caller's download keeps running,
+				// and waits until that thread has made the window that progress and the close are
+				// sent to. Nothing happens while the dialog is already visible.
+				Thread thread = new Thread(new ThreadStart(this.ShowDialogInThread) );
+				thread.SetApartmentState(ApartmentState.STA);
+				thread.Start();
+				while ( !this.IsHandleCreated && thread.IsAlive )
+					Thread.Sleep(10);
 			}
 		}
 
 		public void OnFinishDownload()
 		{
-			this.Close();
+			if ( this.InvokeRequired )
+				this.Invoke( new MethodInvoker( this.Close ) );
+			else
+				this.Close();
 		}
 
 		public void OnUpdateProgress(UpdateStatus status, long downloadBytes, long length)
 		{
+			// Progress comes on the download's thread; the controls are set on the dialog's own.
+			if ( this.InvokeRequired )
+			{
+				this.Invoke( new global::System.Action<UpdateStatus, long, long>( this.OnUpdateProgress ), status, downloadBytes, length );
+				return;
+			}
+
 			// A length of zero or less (-1 when the server sends none) hides the bar and skips the
 			// percentage, which would otherwise divide by zero or go negative.
 			this.pbSoftwareUpdate.Visible = length > 0;

@@ -40,6 +40,8 @@ namespace BackupAgent.Utils.Network
                     long incomingStreamLength = response.ContentLength;
 
                     byte[] buf = new byte[4096];
+                    // Closing the response also closes its stream and frees the connection.
+                    using (response)
                     using (FileStream fileStream = File.Open(path, FileMode.Create, FileAccess.Write))
                     {
                         int size = receiveStream.Read(buf, 0, 4096);

@@ -39,7 +39,7 @@ namespace BackupAgent.Utils.System
 				catch( Exception e )
 				{
 					string argsStr = "";
-					if( args.Length > 0 )
+					if( args != null && args.Length > 0 )
 					{
 						foreach( object arg in args )
 						{

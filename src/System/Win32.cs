@@ -61,9 +61,9 @@ namespace BackupAgent.Utils.System
 			public Int16 wProcessorArchitecture;
 			public Int16 wReserved;
 			public UInt32 dwPageSize;
-			public UInt32 lpMinimumApplicationAddress;
-			public UInt32 lpMaximumApplicationAddress;
-			public UInt32 dwActiveProcessorMask;
+			public IntPtr lpMinimumApplicationAddress;
+			public IntPtr lpMaximumApplicationAddress;
+			public UIntPtr dwActiveProcessorMask;
 			public UInt32 dwNumberOfProcessors;
 			public UInt32 dwProcessorType;
 			public UInt32 dwAllocationGranularity;
@@ -815,6 +815,7 @@ namespace BackupAgent.Utils.System
 			{
 				IntPtr fnd = Win32.GetProcAddress(hwnd, functionName);
 				bResult = (fnd != IntPtr.Zero);
+				Win32.FreeLibrary(hwnd);
 			}
 			return bResult;
 		}
@@ -1229,7 +1230,10 @@ namespace BackupAgent.Utils.System
 				OpenSubKey(Win32.RegistryConstants.strOutlookMailClients);
 
 			if (currentKey != null)
+			{
 				success = true;
+				currentKey.Close();
+			}
 				
 			return success;
 		}
@@ -1587,7 +1591,7 @@ namespace BackupAgent.Utils.System
 			/// <summary>
 			/// Registry path, when this app starts with windows only the first time
 			/// </summary>
-			public const String runOncePath = @"Software\Microsoft\Windows\CurrentVersion\RunOnceEx";
+			public const String runOncePath = @"Software\Microsoft\Windows\CurrentVersion\RunOnce";
 
 			// Used registry database paths
 			public const String strInternetAcountManager = @"Software\Microsoft\";

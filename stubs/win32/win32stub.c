@@ -213,11 +213,13 @@ int32_t GetSystemMetrics(int32_t metric)
 	return metric == SM_SERVERR2 && read_os_setting(&s) ? s.r2 : 0;
 }
 
-/* The layout of Win32.SYSTEM_INFO, whose address fields are 32 bits wide. */
+/* The layout of SYSTEM_INFO, whose address fields and processor mask are pointer-sized. */
 typedef struct {
 	int16_t wProcessorArchitecture, wReserved;
-	uint32_t dwPageSize, lpMinimumApplicationAddress, lpMaximumApplicationAddress;
-	uint32_t dwActiveProcessorMask, dwNumberOfProcessors, dwProcessorType, dwAllocationGranularity;
+	uint32_t dwPageSize;
+	void *lpMinimumApplicationAddress, *lpMaximumApplicationAddress;
+	uintptr_t dwActiveProcessorMask;
+	uint32_t dwNumberOfProcessors, dwProcessorType, dwAllocationGranularity;
 	int16_t wProcessorLevel, wProcessorRevision;
 } SYSTEM_INFO;
 
@@ -263,6 +265,11 @@ intptr_t LoadLibrary(const char *name)
 intptr_t GetProcAddress(intptr_t module, const char *name)
 {
 	return (intptr_t)dlsym((void *)module, name);
+}
+
+BOOL FreeLibrary(intptr_t module)
+{
+	return dlclose((void *)module) == 0;
 }
 
 /* Netapi32 */
