@@ -218,7 +218,7 @@ namespace BackupAgent.Utils.Common
 		/// <summary>
 		/// Uppercase is decided by the Windows character tables, not by char.IsUpper.
 		/// </summary>
-		[DllImport("user32.dll", EntryPoint="IsCharUpperW", SetLastError=true, CharSet=global::System.Runtime.InteropServices.CharSet.Unicode) ]
+		[DllImport("user32.dll", EntryPoint="IsCharUpperW", SetLastError=true, CharSet=CharSet.Unicode) ]
 		private static extern bool IsCharUpper( char ch );
 
 		#region IsUpperCharacter

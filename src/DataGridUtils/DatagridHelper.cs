@@ -26,7 +26,7 @@ namespace BackupAgent.Utils.DataGridUtils
 			ArrayList result = new ArrayList();
 			CurrencyManager cm = (CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember];
 			// The bound list must be a DataView, otherwise this cast throws.
-			global::System.Data.DataView dataView = (DataView)cm.List;
+			DataView dataView = (DataView)cm.List;
 			for(int i=0;i<dataView.Count;i++)
 			    if(grid.IsSelected(i))
 				    result.Add(i);

@@ -11,7 +11,7 @@ namespace BackupAgent.Utils.Exceptions
 		public ExchangeVersionException(string message):base(message)
 		{}
 
-		public ExchangeVersionException(string message, global::System.Exception exception):base(message, exception)
+		public ExchangeVersionException(string message, Exception exception):base(message, exception)
 		{}
 	} 
 	#endregion

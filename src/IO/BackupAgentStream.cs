@@ -62,7 +62,7 @@ namespace BackupAgent.Utils.IO
         #region Interface
 
         /// <summary>Exposes the FileStream object that refers to the opened file</summary>
-        public global::System.IO.FileStream NETFileStream
+        public FileStream NETFileStream
         {
             get { return m_Stream; }
         }
@@ -169,7 +169,7 @@ namespace BackupAgent.Utils.IO
             {
                 int LastError = Marshal.GetLastWin32Error();
                 Win32Exception ex = new Win32Exception(LastError);
-                throw new global::System.ComponentModel.Win32Exception(LastError, String.Format("Failed to open file {0}. {1}", FileName, ex.Message));
+                throw new Win32Exception(LastError, String.Format("Failed to open file {0}. {1}", FileName, ex.Message));
             }
 
             return fileHandle;

@@ -11,7 +11,7 @@ namespace BackupAgent.Utils.IO
         /// Matches PathPattern items against the full name and every other item against only the
         /// part after the last '/' or '\'. Returns false for an empty list.
         /// </summary>
-        public static global::System.Boolean MatchAnyPattern(IList<FilterItem> patterns, string resourceName)
+        public static bool MatchAnyPattern(IList<FilterItem> patterns, string resourceName)
         {
             int itemsCount = patterns.Count;
             // Both separators are checked and the later one wins, so mixed paths such as
@@ -100,7 +100,7 @@ namespace BackupAgent.Utils.IO
         /// <summary>
         /// Not anchored, so "a*b" also matches inside "xxaZZbyy".
         /// </summary>
-        public static global::System.Boolean MatchPattern(string pattern, string searchString)
+        public static bool MatchPattern(string pattern, string searchString)
         {
             string patterStr = Regex.Escape(pattern);
             // After Regex.Escape the wildcards read "\?" and "\*", and they are turned back into
@@ -112,7 +112,7 @@ namespace BackupAgent.Utils.IO
             return regex.Match(searchString).Success;
         }
 
-        public static global::System.Boolean MatchPatternFully(string pattern, string searchString)
+        public static bool MatchPatternFully(string pattern, string searchString)
         {
             string patterStr = Regex.Escape(pattern);
             patterStr = patterStr.Replace("\\?", @".");
@@ -127,7 +127,7 @@ namespace BackupAgent.Utils.IO
         /// <summary>
         /// For filter types other than ExceptFiles and OnlyFiles, every resource passes.
         /// </summary>
-        public static global::System.Boolean MatchFilter(DataFilterType type, IList<FilterItem> patterns, string resourceName)
+        public static bool MatchFilter(DataFilterType type, IList<FilterItem> patterns, string resourceName)
         {
             bool flag = true;
             switch (type)

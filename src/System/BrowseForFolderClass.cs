@@ -10,7 +10,7 @@ namespace BackupAgent.Utils.System
         /// <summary>
         /// Form used for browsing folders
         /// </summary>
-		private global::System.Windows.Forms.FolderBrowserDialog folderBrowser;
+		private FolderBrowserDialog folderBrowser;
 
         /// <summary>
         /// Display the form

@@ -1673,7 +1673,7 @@ namespace BackupAgent.Utils.System
             int iResult = 0;
             // Reparse points such as junctions are counted as zero files and are not entered,
             // which avoids loops through links.
-            if ((dirInfo.Attributes & global::System.IO.FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
+            if ((dirInfo.Attributes & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
                 return iResult;
 
             try

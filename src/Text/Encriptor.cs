@@ -14,14 +14,14 @@ namespace BackupAgent.Utils.Text
 		/// </summary>
 		public static string EncodeTo64(string toEncode)
 		{
-			byte[] toEncodeAsBytes = global::System.Text.Encoding.ASCII.GetBytes(toEncode);
-			string returnValue = global::System.Convert.ToBase64String(toEncodeAsBytes);
+			byte[] toEncodeAsBytes = Encoding.ASCII.GetBytes(toEncode);
+			string returnValue = Convert.ToBase64String(toEncodeAsBytes);
 			return returnValue;
 		}
 		public static string DecodeFrom64(string encodedData)
 		{
-			byte[] encodedDataAsBytes = global::System.Convert.FromBase64String(encodedData);
-			string returnValue = global::System.Text.Encoding.ASCII.GetString(encodedDataAsBytes);
+			byte[] encodedDataAsBytes = Convert.FromBase64String(encodedData);
+			string returnValue = Encoding.ASCII.GetString(encodedDataAsBytes);
 			return returnValue;
 		}
 		/// <summary>

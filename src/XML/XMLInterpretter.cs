@@ -100,8 +100,8 @@ namespace BackupAgent.Utils.XML
                 {
                     // Path helpers split off the last segment, so "A/B/C" yields name "C" and the
                     // remaining path "A/B" (on Windows "A\B", so the '/' is put back for XPath).
-                    string name = global::System.IO.Path.GetFileName(path);
-                    path = global::System.IO.Path.GetDirectoryName(path).Replace('\\', '/');
+                    string name = Path.GetFileName(path);
+                    path = Path.GetDirectoryName(path).Replace('\\', '/');
                     elem = document.CreateElement(name);
                     if (root == null)
                         root = elem;
