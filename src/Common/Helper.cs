@@ -81,8 +81,7 @@ namespace BackupAgent.Utils.Common
 				with = string.Empty;
 
 			string inPath = path;
-			string inWhat = what;
-			inWhat = Regex.Escape( inWhat );
+			string inWhat = Regex.Escape( what );
 
 			if ( !caseSensitive )
 			{
@@ -110,9 +109,7 @@ namespace BackupAgent.Utils.Common
 				}
 			}
 
-			inPath = string.Join( with, parts );
-			path = inPath;
-			return path;
+			return string.Join( with, parts );
 		}
 		#endregion
 

@@ -106,15 +106,13 @@ namespace BackupAgent.Utils.Common
                 long currentFileSize = file.Length;
                 file.Close();
 
-                long bytesToDelete;
                 // Compares characters of the message with bytes on disk, so the 4 MB cap is
                 // approximate. For example, a 4,194,300-byte file and a 10-character message give
                 // an excess of 6.
                 long bytesExcedant = currentFileSize + message.Length - MAX_LOGSIZE_BYTES;
                 if (bytesExcedant > 0)
                 {                    
-                    bytesToDelete = currentFileSize + message.Length - MAX_LOGSIZE_BYTES;
-                    DeleteFirstBytesFromFile(fileName, bytesToDelete);
+                    DeleteFirstBytesFromFile(fileName, bytesExcedant);
                 }
 
 				// The listener appends to an existing file, so earlier lines are kept.
@@ -123,9 +121,8 @@ namespace BackupAgent.Utils.Common
 				twtl.Flush();
 				twtl.Close();
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				string msg = ex.Message;
 			}
 		}
 

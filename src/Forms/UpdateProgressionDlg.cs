@@ -98,7 +98,7 @@ namespace BackupAgent.Utils.Forms
 			if ( this.pbSoftwareUpdate.Visible )
 			{
 				// For example, 512 of 2048 bytes gives 25. Overshoot is capped at 100.
-				int percents = (int)((double)downloadBytes / (double)length * 100);
+				int percents = (int)((double)downloadBytes / length * 100);
 				if(percents > 100)
 					percents = 100;
 

@@ -13,7 +13,6 @@ namespace BackupAgent.Utils.IO
         /// </summary>
         public static bool MatchAnyPattern(IList<FilterItem> patterns, string resourceName)
         {
-            int itemsCount = patterns.Count;
             // Both separators are checked and the later one wins, so mixed paths such as
             // "a/b\c.txt" give "c.txt".
             int filenameBeginIndex = resourceName.LastIndexOf(@"/");

@@ -1612,11 +1612,8 @@ namespace BackupAgent.Utils.System
 		/// <returns>the created tem path</returns>
 		public static string CreateTempDirectory()
 		{
-			string result = "";
-			result = Path.GetTempPath();
-			// Path.GetTempPath is called again here, so the assignment on the line above has no
-			// effect. Each call gets a new Guid folder name under the temp path.
-			result = Win32.MapPath(Path.GetTempPath(), Guid.NewGuid().ToString());
+			// Each call gets a new Guid folder name under the temp path.
+			string result = Win32.MapPath(Path.GetTempPath(), Guid.NewGuid().ToString());
 			// The result of ForceDirectories is ignored, so the returned path may not exist.
 			Win32.ForceDirectories(result);
 

@@ -122,7 +122,7 @@ namespace BackupAgent.Utils.XML
                     {
                         // A document may hold only one root element, so its content is cleared
                         // before the new root is appended.
-                        if ( (object)parent == (object)document )
+                        if ( parent == document )
                             parent.RemoveAll();
                         parent.AppendChild( root );
                     }
