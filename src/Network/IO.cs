@@ -44,11 +44,11 @@ namespace BackupAgent.Utils.Network
                     using (response)
                     using (FileStream fileStream = File.Open(path, FileMode.Create, FileAccess.Write))
                     {
-                        int size = receiveStream.Read(buf, 0, 4096);
+                        int size = receiveStream.Read(buf, 0, buf.Length);
                         while (size > 0)
                         {
                             fileStream.Write(buf, 0, size);
-                            size = receiveStream.Read(buf, 0, 4096);
+                            size = receiveStream.Read(buf, 0, buf.Length);
                             // Progress is reported after the next read, so the last call comes
                             // after the final write with the full byte count.
                             if (downloadObserver != null)

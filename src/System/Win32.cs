@@ -461,7 +461,7 @@ namespace BackupAgent.Utils.System
 		public static void ShutdownSystem(ShutdownFlags flags)
 		{
 			if (Win32.IsWinNTFamily())
-				Win32.SetPrivilege("SeShutdownPrivilege", true);
+				Win32.SetPrivilege(SystemPriviliges.SHUTDOWN_PRIVILEGE, true);
 
 			// The flags are cast to Int16, so only the low 16 bits take part in these tests.
 			if (Win32.IsWinNTFamily() & 

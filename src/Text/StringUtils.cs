@@ -218,7 +218,7 @@ namespace BackupAgent.Utils.Text
 				}
 				// Drops the END_LINE added after the last value.
 				if (values.Length > 0)
-					builder.Remove(builder.Length - 2, 2);
+					builder.Remove(builder.Length - StringConstants.END_LINE.Length, StringConstants.END_LINE.Length);
 				value = builder.ToString();
 			}
 			else if (type == typeof(byte[]))
