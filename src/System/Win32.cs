@@ -401,10 +401,10 @@ namespace BackupAgent.Utils.System
 		/// </summary>
 		public static bool SetPrivilege(string privilegeName, IntPtr process, bool enabled)
 		{
-			IntPtr processHandle = IntPtr.Zero;
+			IntPtr tokenHandle = IntPtr.Zero;
 			bool result = SystemProcesses.OpenProcessToken(
 				process, 
-				SystemProcesses.TokenRights.ADJUST_PRIVILEGES | SystemProcesses.TokenRights.QUERY, ref processHandle);
+				SystemProcesses.TokenRights.ADJUST_PRIVILEGES | SystemProcesses.TokenRights.QUERY, ref tokenHandle);
 			if (result)
 			{
 				long privilege = 0;
@@ -415,7 +415,7 @@ namespace BackupAgent.Utils.System
 						privilege,
 						enabled ? SystemProcesses.PrivilegeAttributes.ENABLED : default(SystemProcesses.PrivilegeAttributes));
 
-					result = SystemProcesses.AdjustTokenPrivileges(processHandle, false, ref tokenPrivileges,
+					result = SystemProcesses.AdjustTokenPrivileges(tokenHandle, false, ref tokenPrivileges,
 						0, IntPtr.Zero, IntPtr.Zero);
 				}
 			}
@@ -810,12 +810,12 @@ namespace BackupAgent.Utils.System
 		private static Boolean CheckIsFunctionExists(String dllName, String functionName)
 		{
 			Boolean bResult = false;
-			IntPtr hwnd = Win32.LoadLibrary(dllName);
-			if (hwnd != IntPtr.Zero)
+			IntPtr module = Win32.LoadLibrary(dllName);
+			if (module != IntPtr.Zero)
 			{
-				IntPtr fnd = Win32.GetProcAddress(hwnd, functionName);
-				bResult = (fnd != IntPtr.Zero);
-				Win32.FreeLibrary(hwnd);
+				IntPtr function = Win32.GetProcAddress(module, functionName);
+				bResult = (function != IntPtr.Zero);
+				Win32.FreeLibrary(module);
 			}
 			return bResult;
 		}
